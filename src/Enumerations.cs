@@ -15,4 +15,13 @@ namespace Ribbonisor
             EMPTY = 4
         }
     }
+
+    /// <summary>
+    /// The tones of Globals.AddStatusmessageToPage: Error shows red, Warning yellow.
+    /// </summary>
+    public enum StatusTone
+    {
+        Error = 0,
+        Warning = 2
+    }
 }

@@ -1,5 +1,4 @@
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Administration;
 using System;
 using System.Text;
 using System.Web;
@@ -225,6 +224,11 @@ namespace Ribbonisor
             // The script goes into the page as a literal control, so it lands wherever the page's
             // control collection renders.
             page.Controls.Add(new System.Web.UI.LiteralControl(script.ToString()));
+        }
+
+        public static void AddStatusmessageToPage(System.Web.UI.Page page, string messageTitle, string messageBody, StatusTone messageStatus)
+        {
+            AddStatusmessageToPage(page, messageTitle, messageBody, (int)messageStatus);
         }
     }
 }

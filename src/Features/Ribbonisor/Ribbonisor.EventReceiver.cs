@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
-using Microsoft.SharePoint.Workflow;
 using System.Web.UI.WebControls.WebParts;
 using System.Web;
 using System.Web.UI;
