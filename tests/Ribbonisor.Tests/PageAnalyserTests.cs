@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+
+namespace Ribbonisor.Tests
+{
+    [Collection("StandInSite")]
+    public class PageAnalyserTests
+    {
+        private readonly StandInSite site;
+
+        public PageAnalyserTests(StandInSite site)
+        {
+            this.site = site;
+        }
+
+        private static string UniqueName()
+        {
+            return "K" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        [Fact]
+        public void ListView_ShowsTheDefinitionsOfItsListAtTheirGroupOrTab()
+        {
+            string standard = UniqueName(), individual = UniqueName(), other = UniqueName();
+            SettingsFormsTests.CreateDefinition(site, standard, new Dictionary<string, string> { { "ddlList", "Aufgaben" }, { "cbShowInList", "on" }, { "ddlListPosition", "Ribbon.ListItem.Manage" }, { "tbSequenceList", "10" } });
+            SettingsFormsTests.CreateDefinition(site, individual, new Dictionary<string, string> { { "ddlList", "Aufgaben" }, { "cbShowInList", "on" }, { "ddlListPosition", "Individuell" }, { "tbTabList", "Mein Tab" }, { "tbGroupList", "Meine Gruppe" }, { "tbSequenceList", "20" }, { "tbEnabledFunction", "return false;" } });
+            SettingsFormsTests.CreateDefinition(site, other, new Dictionary<string, string> { { "ddlList", "Ribbonisor" }, { "cbShowInList", "on" }, { "ddlListPosition", "Ribbon.ListItem.Manage" }, { "tbSequenceList", "10" } });
+
+            string html = site.Get("/Lists/Aufgaben/AllItems.aspx").Html;
+
+            string standardCommand = "Ribbon.ListItem.Manage." + standard + ".Click";
+            string individualCommand = "Ribbon.RSTabMein_Tab.RSGrpMeine_Gruppe.RSButton." + individual + ".Click";
+            Assert.Contains("<button type=\"button\" id=\"Ribbon.ListItem.Manage." + standard + "\"", html);
+            Assert.Contains("<button type=\"button\" id=\"Ribbon.RSTabMein_Tab.RSGrpMeine_Gruppe.RSButton." + individual + "\"", html);
+            Assert.Contains("executeRootCommand(&#39;" + standardCommand + "&#39;); return false;\">" + standard + "</button>", html);
+            Assert.DoesNotContain(other, html);
+
+            Assert.Matches("function getRibbonisorCommands\\(\\) \\{ return \\[.*'" + individualCommand + "'", html);
+            Assert.Contains("function RibbonRSTabMein_TabRSGrpMeine_GruppeRSButton" + individual + "ClickEnalbed() {return false;}", html);
+            Assert.Contains("if(commandId === '" + standardCommand + "') { return RibbonListItemManage" + standard + "ClickEnalbed(); }", html);
+            Assert.Contains("if (commandId === '" + individualCommand + "') { alert('" + individual + "'); return true; }", html);
+            Assert.Contains("<script src=\"/_layouts/15/Ribbonisor/PageComponent.js\"", html);
+            Assert.Contains("Ribbonisor.PageComponent.initialize();", html);
+        }
+    }
+}
