@@ -43,5 +43,16 @@ namespace Ribbonisor.Tests
             Assert.Contains("<script src=\"/_layouts/15/Ribbonisor/PageComponent.js\"", html);
             Assert.Contains("Ribbonisor.PageComponent.initialize();", html);
         }
+
+        [Fact]
+        public void FormPages_AreToldApartFromTheListView()
+        {
+            string title = UniqueName();
+            SettingsFormsTests.CreateDefinition(site, title, new Dictionary<string, string> { { "ddlList", "Aufgaben" }, { "cbShowInDispForm", "on" }, { "ddlDispFormPosition", "Ribbon.ListForm.Display.Manage" }, { "tbSequenceDispForm", "10" } });
+
+            Assert.Contains("id=\"Ribbon.ListForm.Display.Manage." + title + "\"", site.Get("/Lists/Aufgaben/DispForm.aspx?ID=1").Html);
+            Assert.DoesNotContain(title, site.Get("/Lists/Aufgaben/AllItems.aspx").Html);
+            Assert.DoesNotContain(title, site.Get("/Lists/Aufgaben/EditForm.aspx?ID=1").Html);
+        }
     }
 }

@@ -22,9 +22,11 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
         {
             if (SPContext.Current.List != null) { 
                 Enumerations.DisplayTypes dispType = Enumerations.DisplayTypes.EMPTY;
-                string dispForm = SPContext.Current.Site.Url.Replace(SPContext.Current.Site.ServerRelativeUrl,"") + SPContext.Current.List.DefaultDisplayFormUrl;
-                string newForm = SPContext.Current.Site.Url.Replace(SPContext.Current.Site.ServerRelativeUrl, "") + SPContext.Current.List.DefaultNewFormUrl;
-                string editForm =SPContext.Current.Site.Url.Replace(SPContext.Current.Site.ServerRelativeUrl, "") + SPContext.Current.List.DefaultEditFormUrl;
+                // The form URLs are server-relative, so they follow the site's scheme, host and port.
+                string siteRoot = new Uri(SPContext.Current.Site.Url).GetLeftPart(UriPartial.Authority);
+                string dispForm = siteRoot + SPContext.Current.List.DefaultDisplayFormUrl;
+                string newForm = siteRoot + SPContext.Current.List.DefaultNewFormUrl;
+                string editForm = siteRoot + SPContext.Current.List.DefaultEditFormUrl;
     
                 if (Request.Url.ToString().StartsWith(dispForm)) { dispType = Enumerations.DisplayTypes.DispForm; }
                 else if (Request.Url.ToString().StartsWith(newForm)) { dispType = Enumerations.DisplayTypes.NewForm; }
