@@ -74,6 +74,33 @@ namespace Ribbonisor.Tests
         }
 
         [Fact]
+        public void FailedSave_ListsEachDropdownEntryOnce()
+        {
+            string editForm = CreateDefinition(site, UniqueTitle()).Replace("DispForm.aspx", "EditForm.aspx");
+            foreach (StandInSite.Page form in new[] { site.Get(site.Get(SettingsList).Link("Neues Element")), site.Get(editForm) })
+            {
+                StandInSite.Page failed = form.PostForPage("btnSave", new Dictionary<string, string> { { "tbTitle", "" } });
+
+                Assert.Contains("addStatus('Hinweis'", failed.Html);
+                Assert.Single(Regex.Matches(failed.Html, "<option [^>]*value=\"Aufgaben\""));
+                Assert.Equal(4, Regex.Matches(failed.Html, "<option [^>]*value=\"Individuell\"").Count);
+            }
+        }
+
+        [Fact]
+        public void DispForm_ShowsTheStoredPositions()
+        {
+            string dispForm = CreateDefinition(site, UniqueTitle(), new Dictionary<string, string> { { "ddlListPosition", "Ribbon.ListItem.Actions" }, { "ddlNewFormPosition", "Ribbon.ListForm.Edit.Commit" }, { "ddlDispFormPosition", "Ribbon.ListForm.Display.Manage" }, { "ddlEditFormPosition", "Ribbon.ListForm.Edit.Actions" } });
+
+            string html = site.Get(dispForm).Html;
+
+            Assert.Contains("id=\"ctl00_PlaceHolderMain_labListPosition\">Ribbon.ListItem.Actions<", html);
+            Assert.Contains("id=\"ctl00_PlaceHolderMain_labNewFormPosition\">Ribbon.ListForm.Edit.Commit<", html);
+            Assert.Contains("id=\"ctl00_PlaceHolderMain_labDispFormPosition\">Ribbon.ListForm.Display.Manage<", html);
+            Assert.Contains("id=\"ctl00_PlaceHolderMain_labPositionEditForm\">Ribbon.ListForm.Edit.Actions<", html);
+        }
+
+        [Fact]
         public void Cancel_GoesBackToTheSourceAndDispFormRefusesAForeignSource()
         {
             StandInSite.Page newForm = site.Get(site.Get(SettingsList).Link("Neues Element"));

@@ -68,23 +68,25 @@ namespace Ribbonisor.Layouts.Ribbonisor
                 // Stored flags are read through their string form, so bool.Parse accepts only
                 // "True" or "False" in any case; any other stored text throws.
                 cbShowInList.Checked = oRibbon[Globals.cnShowInList] != null ? bool.Parse(oRibbon[Globals.cnShowInList].ToString()) : false;
+                labListPosition.Text = oRibbon[Globals.cnPositionList] != null ? oRibbon[Globals.cnPositionList].ToString() : "";
                 labTabList.Text = oRibbon[Globals.cnTabList] != null ? oRibbon[Globals.cnTabList].ToString() : "";
                 labGroupList.Text = oRibbon[Globals.cnGroupList] != null ? oRibbon[Globals.cnGroupList].ToString() : "";
                 labSequenceList.Text = oRibbon[Globals.cnSequenceList] != null ? oRibbon[Globals.cnSequenceList].ToString() : "";
                 cbShowInNewForm.Checked = oRibbon[Globals.cnShowInNewForm] != null ? bool.Parse(oRibbon[Globals.cnShowInNewForm].ToString()) : false;
+                labNewFormPosition.Text = oRibbon[Globals.cnPositionNewForm] != null ? oRibbon[Globals.cnPositionNewForm].ToString() : "";
                 labTabNewForm.Text = oRibbon[Globals.cnTabNewForm] != null ? oRibbon[Globals.cnTabNewForm].ToString() : "";
                 labGroupNewForm.Text = oRibbon[Globals.cnGroupNewForm] != null ? oRibbon[Globals.cnGroupNewForm].ToString() : "";
                 labSequenceNewForm.Text = oRibbon[Globals.cnSequenceNewForm] != null ? oRibbon[Globals.cnSequenceNewForm].ToString() : "";
                 cbShowInDispForm.Checked = oRibbon[Globals.cnShowInDispForm] != null ? bool.Parse(oRibbon[Globals.cnShowInDispForm].ToString()) : false;
+                labDispFormPosition.Text = oRibbon[Globals.cnPositionDispForm] != null ? oRibbon[Globals.cnPositionDispForm].ToString() : "";
                 labTabDispForm.Text = oRibbon[Globals.cnTabDispForm] != null ? oRibbon[Globals.cnTabDispForm].ToString() : "";
                 labGroupDispForm.Text = oRibbon[Globals.cnGroupDispForm] != null ? oRibbon[Globals.cnGroupDispForm].ToString() : "";
                 labSequenceDispForm.Text = oRibbon[Globals.cnSequenceDispForm] != null ? oRibbon[Globals.cnSequenceDispForm].ToString() : "";
                 cbShowInEditForm.Checked = oRibbon[Globals.cnShowInEditForm] != null ? bool.Parse(oRibbon[Globals.cnShowInEditForm].ToString()) : false;
+                labPositionEditForm.Text = oRibbon[Globals.cnPositionEditForm] != null ? oRibbon[Globals.cnPositionEditForm].ToString() : "";
                 labTabEditForm.Text = oRibbon[Globals.cnTabEditForm] != null ? oRibbon[Globals.cnTabEditForm].ToString() : "";
                 labGroupEditForm.Text = oRibbon[Globals.cnGroupEditForm] != null ? oRibbon[Globals.cnGroupEditForm].ToString() : "";
                 labSequenceEditForm.Text = oRibbon[Globals.cnSequenceEditForm] != null ? oRibbon[Globals.cnSequenceEditForm].ToString() : "";
-                // Only these two function fields are shown; the position labels declared above are
-                // not filled here.
                 labClickFunction.Text = oRibbon[Globals.cnClickFunktion] != null ? oRibbon[Globals.cnClickFunktion].ToString() : "";
                 labEnabledFunction.Text = oRibbon[Globals.cnEnableFunktion] != null ? oRibbon[Globals.cnEnableFunktion].ToString() : "";
                 

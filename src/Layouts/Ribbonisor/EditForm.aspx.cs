@@ -29,33 +29,37 @@ namespace Ribbonisor.Layouts.Ribbonisor
 
             #region init dropdown item
 
-            // Hidden and application lists are left out so only user-visible lists can be chosen
-            // as the target list.
-            foreach (SPList lst in SPContext.Current.Web.Lists)
+            // Filled on the first request only; view state keeps the items on postbacks.
+            if (!IsPostBack)
             {
-                if(!lst.Hidden && !lst.IsApplicationList)
-                    ddlList.Items.Add(lst.Title);
+                // Hidden and application lists are left out so only user-visible lists can be chosen
+                // as the target list.
+                foreach (SPList lst in SPContext.Current.Web.Lists)
+                {
+                    if(!lst.Hidden && !lst.IsApplicationList)
+                        ddlList.Items.Add(lst.Title);
+                }
+
+                // The choice fields below are looked up by fixed field id on the settings list; a cast
+                // fails if any of these fields is not a choice field.
+                SPList oList = SPContext.Current.Web.GetList(SPUrlUtility.CombineUrl(SPContext.Current.Web.Url, Globals.listUrlRibbonisor));
+
+                SPFieldChoice field = (SPFieldChoice)oList.Fields[new Guid("{fe33d438-0980-4e31-995e-85561235f528}")];
+                foreach (string choice in field.Choices)
+                    ddlListPosition.Items.Add(choice);
+
+                field = (SPFieldChoice)oList.Fields[new Guid("{00EDF02D-3E88-4A55-909B-6794B72020FB}")];
+                foreach (string choice in field.Choices)
+                    ddlNewFormPosition.Items.Add(choice);
+
+                field = (SPFieldChoice)oList.Fields[new Guid("{1DFE3020-BAAB-4F37-9526-63551AB210CC}")];
+                foreach (string choice in field.Choices)
+                    ddlDispFormPosition.Items.Add(choice);
+
+                field = (SPFieldChoice)oList.Fields[new Guid("{FA0ED162-0A04-4DDB-B76B-3778ECE17EE2}")];
+                foreach (string choice in field.Choices)
+                    ddlEditFormPosition.Items.Add(choice);
             }
-
-            // The choice fields below are looked up by fixed field id on the settings list; a cast
-            // fails if any of these fields is not a choice field.
-            SPList oList = SPContext.Current.Web.GetList(SPUrlUtility.CombineUrl(SPContext.Current.Web.Url, Globals.listUrlRibbonisor));
-
-            SPFieldChoice field = (SPFieldChoice)oList.Fields[new Guid("{fe33d438-0980-4e31-995e-85561235f528}")];
-            foreach (string choice in field.Choices)
-                ddlListPosition.Items.Add(choice);
-
-            field = (SPFieldChoice)oList.Fields[new Guid("{00EDF02D-3E88-4A55-909B-6794B72020FB}")];
-            foreach (string choice in field.Choices)
-                ddlNewFormPosition.Items.Add(choice);
-
-            field = (SPFieldChoice)oList.Fields[new Guid("{1DFE3020-BAAB-4F37-9526-63551AB210CC}")];
-            foreach (string choice in field.Choices)
-                ddlDispFormPosition.Items.Add(choice);
-
-            field = (SPFieldChoice)oList.Fields[new Guid("{FA0ED162-0A04-4DDB-B76B-3778ECE17EE2}")];
-            foreach (string choice in field.Choices)
-                ddlEditFormPosition.Items.Add(choice);
 
             #endregion init dropdown item
 

@@ -44,40 +44,44 @@ namespace Ribbonisor.Layouts.Ribbonisor
         protected Button btnCancel;
 
         /// <summary>
-        /// Runs on every request, including postbacks. The dropdowns are filled again each time and
-        /// the ribbon is registered again, which the ribbon needs on every render.
+        /// Runs on every request, including postbacks. The dropdowns are filled on the first request
+        /// only, as view state keeps their items; the ribbon is registered again each time, which the
+        /// ribbon needs on every render.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
             //Init
-            foreach (SPList list in SPContext.Current.Web.Lists)
+            if (!IsPostBack)
             {
-                // Hidden and application lists are left out, so only user-facing lists can be
-                // targeted.
-                if(!list.Hidden && !list.IsApplicationList)
-                    ddlList.Items.Add(list.Title);
+                foreach (SPList list in SPContext.Current.Web.Lists)
+                {
+                    // Hidden and application lists are left out, so only user-facing lists can be
+                    // targeted.
+                    if(!list.Hidden && !list.IsApplicationList)
+                        ddlList.Items.Add(list.Title);
+                }
+                // The settings list must exist at this URL under the current web; GetList throws if it
+                // is missing.
+                SPList sharepointList = SPContext.Current.Web.GetList(SPUrlUtility.CombineUrl(SPContext.Current.Web.Url, Globals.listUrlRibbonisor));
+                // The position choices are read from the settings list's choice fields by their fixed
+                // IDs, so the dropdowns always offer exactly the values that the list accepts. The
+                // cast fails if a field is not a choice field.
+                SPFieldChoice field = (SPFieldChoice)sharepointList.Fields[new Guid("{fe33d438-0980-4e31-995e-85561235f528}")];
+                foreach (string choice in field.Choices)
+                    ddlListPosition.Items.Add(choice);
+
+                field = (SPFieldChoice)sharepointList.Fields[new Guid("{00EDF02D-3E88-4A55-909B-6794B72020FB}")];
+                foreach (string choice in field.Choices)
+                    ddlNewFormPosition.Items.Add(choice);
+
+                field = (SPFieldChoice)sharepointList.Fields[new Guid("{1DFE3020-BAAB-4F37-9526-63551AB210CC}")];
+                foreach (string choice in field.Choices)
+                    ddlDispFormPosition.Items.Add(choice);
+
+                field = (SPFieldChoice)sharepointList.Fields[new Guid("{FA0ED162-0A04-4DDB-B76B-3778ECE17EE2}")];
+                foreach (string choice in field.Choices)
+                    ddlEditFormPosition.Items.Add(choice);
             }
-            // The settings list must exist at this URL under the current web; GetList throws if it
-            // is missing.
-            SPList sharepointList = SPContext.Current.Web.GetList(SPUrlUtility.CombineUrl(SPContext.Current.Web.Url, Globals.listUrlRibbonisor));
-            // The position choices are read from the settings list's choice fields by their fixed
-            // IDs, so the dropdowns always offer exactly the values that the list accepts. The
-            // cast fails if a field is not a choice field.
-            SPFieldChoice field = (SPFieldChoice)sharepointList.Fields[new Guid("{fe33d438-0980-4e31-995e-85561235f528}")];
-            foreach (string choice in field.Choices)
-                ddlListPosition.Items.Add(choice);
-
-            field = (SPFieldChoice)sharepointList.Fields[new Guid("{00EDF02D-3E88-4A55-909B-6794B72020FB}")];
-            foreach (string choice in field.Choices)
-                ddlNewFormPosition.Items.Add(choice);
-
-            field = (SPFieldChoice)sharepointList.Fields[new Guid("{1DFE3020-BAAB-4F37-9526-63551AB210CC}")];
-            foreach (string choice in field.Choices)
-                ddlDispFormPosition.Items.Add(choice);
-
-            field = (SPFieldChoice)sharepointList.Fields[new Guid("{FA0ED162-0A04-4DDB-B76B-3778ECE17EE2}")];
-            foreach (string choice in field.Choices)
-                ddlEditFormPosition.Items.Add(choice);
 
             btnCancel.OnClientClick = GetCancelMethod();
             AddRibbon(Page);
