@@ -149,7 +149,7 @@ namespace Ribbonisor.Tests
             Assert.Contains(">" + title + "<", site.Get(dispForm).Html);
 
             StandInSite.Page saved = editForm.PostForPage("btnSave", new Dictionary<string, string> { { "tbDescription", "Neu" } });
-            Assert.Contains("$(document).ready(function(){STSNavigate(", saved.Html);
+            Assert.Contains("$(document).ready(function(){STSNavigate('/Lists/Ribbonisor/AllItems.aspx');", saved.Html);
             Assert.Contains(">Neu<", site.Get(dispForm).Html);
         }
 
