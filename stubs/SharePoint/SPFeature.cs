@@ -71,7 +71,7 @@ namespace Microsoft.SharePoint
                             : new SPField(id, name, title);
                         break;
                     case "ContentType":
-                        contentTypes[(string)element.Attribute("ID")] = new SPContentType((string)element.Attribute("ID"), (string)element.Attribute("Name"),
+                        contentTypes[(string)element.Attribute("ID")] = new SPContentType((string)element.Attribute("ID"),
                             element.Descendants(sp + "FieldRef").Select(f => fields[Guid.Parse((string)f.Attribute("ID"))]));
                         break;
                     case "ListInstance":
@@ -80,7 +80,7 @@ namespace Microsoft.SharePoint
                     case "ContentTypeBinding":
                         SPList list = web.GetList((string)element.Attribute("ListUrl"));
                         SPContentType contentType = contentTypes[(string)element.Attribute("ContentTypeId")];
-                        list.ContentTypes.Add(new SPContentType(contentType.Id, contentType.Name, contentType.Fields));
+                        list.ContentTypes.Add(new SPContentType(contentType.Id, contentType.Fields));
                         contentType.Fields.ForEach(list.Fields.Add);
                         break;
                     case "Control":

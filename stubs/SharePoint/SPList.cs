@@ -27,8 +27,8 @@ namespace Microsoft.SharePoint
         public Guid ID { get; private set; }
         public string Title { get; private set; }
         internal string RootFolderUrl { get; private set; }
-        public bool Hidden { get; set; }
-        public bool IsApplicationList { get; set; }
+        public bool Hidden { get; private set; }
+        public bool IsApplicationList { get; private set; }
         /// <summary>The stand-in opens forms as pages, never as dialogs.</summary>
         public bool NavigateForFormsPages { get { return true; } }
 
@@ -119,7 +119,7 @@ namespace Microsoft.SharePoint
         public StringCollection Choices { get; private set; }
     }
 
-    public class SPFieldCollection : IEnumerable
+    public class SPFieldCollection
     {
         private readonly List<SPField> fields = new List<SPField>();
 
@@ -146,24 +146,17 @@ namespace Microsoft.SharePoint
             SPField field = fields.FirstOrDefault(f => f.InternalName == name) ?? fields.FirstOrDefault(f => f.Title == name);
             return field != null ? field.InternalName : name;
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            return fields.GetEnumerator();
-        }
     }
 
     public class SPContentType
     {
-        internal SPContentType(string id, string name, IEnumerable<SPField> fields)
+        internal SPContentType(string id, IEnumerable<SPField> fields)
         {
             Id = id;
-            Name = name;
             Fields = fields.ToList();
         }
 
         internal string Id { get; private set; }
-        public string Name { get; private set; }
         internal List<SPField> Fields { get; private set; }
         public string NewFormUrl { get; set; }
         public string DisplayFormUrl { get; set; }
