@@ -101,10 +101,11 @@ namespace Ribbonisor.Tests
         }
 
         [Fact]
-        public void Cancel_GoesBackToTheSourceAndDispFormRefusesAForeignSource()
+        public void Cancel_GoesBackToTheSourceAndTheFormsRefuseAForeignSource()
         {
-            StandInSite.Page newForm = site.Get(site.Get(SettingsList).Link("Neues Element"));
-            Assert.Contains("STSNavigate(&#39;/Lists/Ribbonisor/AllItems.aspx&#39;);return false;", newForm.Html);
+            string newFormUrl = site.Get(SettingsList).Link("Neues Element");
+            Assert.Contains("STSNavigate(&#39;/Lists/Ribbonisor/AllItems.aspx&#39;);return false;", site.Get(newFormUrl).Html);
+            Assert.Contains("STSNavigate(&#39;/Lists/Ribbonisor/AllItems.aspx&#39;);return false;", site.Get(newFormUrl.Replace("Source=", "Source=http%3a%2f%2fexample.org%2f&x=")).Html);
 
             string dispForm = CreateDefinition(site, UniqueTitle());
             Assert.Contains("STSNavigate(&#39;http://127.0.0.1", site.Get(dispForm).Html);

@@ -89,15 +89,17 @@ namespace Ribbonisor.Layouts.Ribbonisor
 
         /// <summary>
         /// Builds the client script that leaves the form. When there is no list context, or the
-        /// list opens forms as full pages, it navigates to the Source query parameter, falling back
-        /// to the list's default view and then to the web URL. Otherwise the page is assumed to run
-        /// in a dialog, and the parent window is reloaded.
+        /// list opens forms as full pages, it navigates to the Source query parameter when SharePoint
+        /// accepts it as a redirect target, falling back to the list's default view and then to the
+        /// web URL. Otherwise the page is assumed to run in a dialog, and the parent window is
+        /// reloaded.
         /// </summary>
         public string GetCancelMethod()
         {
             if (SPContext.Current.List == null || SPContext.Current.List.NavigateForFormsPages)
             {
-                string source = Request.QueryString["Source"] != null ? Request.QueryString["Source"] : SPContext.Current.List != null ? SPContext.Current.List.DefaultViewUrl : SPContext.Current.Web.Url;
+                string source;
+                SPUtility.DetermineRedirectUrl(SPContext.Current.List != null ? SPContext.Current.List.DefaultViewUrl : SPContext.Current.Web.Url, SPRedirectFlags.UseSource, Context, null, out source);
                 // The URL is escaped as a JavaScript string literal so that quotes in Source
                 // cannot break out of the STSNavigate call.
                 return string.Format("STSNavigate('{0}');return false;", SPHttpUtility.EcmaScriptStringLiteralEncode(source));
