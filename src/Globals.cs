@@ -1,5 +1,6 @@
 using Microsoft.SharePoint;
 using System;
+using System.Security;
 using System.Text;
 using System.Web;
 using static Ribbonisor.Enumerations;
@@ -66,14 +67,15 @@ namespace Ribbonisor
         {
             // Both the Id and the Command are built from the same CreateFunctionName output, so a
             // title change renames the command too. The title is read with ToString() and must not
-            // be null; description and images fall back to fixed defaults.
-            string buttonString = "<Button Id=\"Ribbon." + tabName + "." + groupName + ".RSButton." + CreateFunctionName(buttonConfig[Globals.cnTitle].ToString()) + "\"\r\n" +
+            // be null; description and images fall back to fixed defaults. The item's values are
+            // XML-escaped, as they stand in attributes.
+            string buttonString = "<Button Id=\"Ribbon." + tabName + "." + groupName + ".RSButton." + SecurityElement.Escape(CreateFunctionName(buttonConfig[Globals.cnTitle].ToString())) + "\"\r\n" +
                                       "                                      Sequence=\"" + sequence + "\"\r\n" +
-                                      "                                      Description=\"" + (buttonConfig[Globals.cnDescription] != null ? buttonConfig[Globals.cnDescription].ToString() : "Beschreibung") + "\"\r\n" +
-                                      "                                      Command=\"Ribbon." + tabName + "." + groupName + ".RSButton." + CreateFunctionName(buttonConfig[Globals.cnTitle].ToString()) + ".Click\"\r\n" +
-                                      "                                      Image16by16=\"" + (buttonConfig[Globals.cnImage16x16] != null ? buttonConfig[Globals.cnImage16x16].ToString() : "/_layouts/15/images/Ribbonisor/ribbonisor_16.png") + "\"\r\n" +
-                                      "                                      Image32by32=\"" + (buttonConfig[Globals.cnImage32x32] != null ? buttonConfig[Globals.cnImage32x32].ToString() : "/_layouts/15/images/Ribbonisor/ribbonisor_32.png") + "\"\r\n" +
-                                      "                                      LabelText=\"" + buttonConfig[Globals.cnTitle].ToString() + "\"";
+                                      "                                      Description=\"" + (buttonConfig[Globals.cnDescription] != null ? SecurityElement.Escape(buttonConfig[Globals.cnDescription].ToString()) : "Beschreibung") + "\"\r\n" +
+                                      "                                      Command=\"Ribbon." + tabName + "." + groupName + ".RSButton." + SecurityElement.Escape(CreateFunctionName(buttonConfig[Globals.cnTitle].ToString())) + ".Click\"\r\n" +
+                                      "                                      Image16by16=\"" + (buttonConfig[Globals.cnImage16x16] != null ? SecurityElement.Escape(buttonConfig[Globals.cnImage16x16].ToString()) : "/_layouts/15/images/Ribbonisor/ribbonisor_16.png") + "\"\r\n" +
+                                      "                                      Image32by32=\"" + (buttonConfig[Globals.cnImage32x32] != null ? SecurityElement.Escape(buttonConfig[Globals.cnImage32x32].ToString()) : "/_layouts/15/images/Ribbonisor/ribbonisor_32.png") + "\"\r\n" +
+                                      "                                      LabelText=\"" + SecurityElement.Escape(buttonConfig[Globals.cnTitle].ToString()) + "\"";
 
             // A default button carries no TemplateAlias attribute, so its group's own template
             // places it; otherwise the given alias picks the group template slot.

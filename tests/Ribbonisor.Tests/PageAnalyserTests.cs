@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Web;
 using Xunit;
 
 namespace Ribbonisor.Tests
@@ -42,6 +43,17 @@ namespace Ribbonisor.Tests
             Assert.Contains("if (commandId === '" + individualCommand + "') { alert('" + individual + "'); return true; }", html);
             Assert.Contains("<script src=\"/_layouts/15/Ribbonisor/PageComponent.js\"", html);
             Assert.Contains("Ribbonisor.PageComponent.initialize();", html);
+
+            // Titles, descriptions and tab names with markup characters are kept as text.
+            string marked = UniqueName() + " & Co";
+            SettingsFormsTests.CreateDefinition(site, marked, new Dictionary<string, string> { { "ddlList", "Aufgaben" }, { "cbShowInList", "on" }, { "ddlListPosition", "Ribbon.ListItem.Manage" }, { "tbSequenceList", "30" }, { "tbDescription", "Menge < 10 & \"Preis\"" } });
+            SettingsFormsTests.CreateDefinition(site, marked + " 2", new Dictionary<string, string> { { "ddlList", "Aufgaben" }, { "cbShowInList", "on" }, { "ddlListPosition", "Individuell" }, { "tbTabList", "Export & Druck" }, { "tbGroupList", "Preis & Menge" }, { "tbSequenceList", "40" }, { "tbDescription", "Menge < 10 & \"Preis\"" } });
+
+            html = site.Get("/Lists/Aufgaben/AllItems.aspx").Html;
+
+            Assert.Contains("title=\"Menge &lt; 10 &amp; &quot;Preis&quot;\" onclick=\"SP.Ribbon.PageManager.get_instance().executeRootCommand(&#39;Ribbon.ListItem.Manage." + Globals.CreateFunctionName(marked) + ".Click&#39;); return false;\">" + HttpUtility.HtmlEncode(marked) + "</button>", html);
+            Assert.Contains("id=\"Ribbon.RSTabExport_AND_Druck.RSGrpPreis_AND_Menge.RSButton." + Globals.CreateFunctionName(marked + " 2") + "\" title=\"Menge &lt; 10 &amp; &quot;Preis&quot;\"", html);
+            Assert.Contains(">" + HttpUtility.HtmlEncode(marked + " 2") + "</button>", html);
         }
 
         [Fact]

@@ -218,13 +218,13 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
 
         private string CreateStandardButton(string positionField, string sequenceField, SPListItem buttonItem)
         {
-            string command = @"<Button Id=""" + buttonItem[positionField].ToString() + @"." + Globals.CreateFunctionName(buttonItem[Globals.cnTitle].ToString()) + @""" 
-		                    Command=""" + buttonItem[positionField].ToString() + "." + Globals.CreateFunctionName(buttonItem[Globals.cnTitle].ToString()) + @".Click"" 
-                            Image16by16=""" + ((buttonItem[Globals.cnImage16x16] != null) ? buttonItem[Globals.cnImage16x16].ToString() : @"/_layouts/15/images/Ribbonisor/ribbonisor_16.png") + @"""
-                            Image32by32=""" + ((buttonItem[Globals.cnImage32x32] != null) ? buttonItem[Globals.cnImage32x32].ToString() : @"/_layouts/15/images/Ribbonisor/ribbonisor_32.png") + @"""
-					        Sequence=""" + buttonItem[sequenceField].ToString() + @"""
-					        LabelText=""" + buttonItem[Globals.cnTitle].ToString() + @""" 
-                            Description=""" + ((buttonItem[Globals.cnDescription] != null) ? buttonItem[Globals.cnDescription].ToString() : "Beschreibung") + @"""
+            string command = @"<Button Id=""" + buttonItem[positionField].ToString() + @"." + System.Security.SecurityElement.Escape(Globals.CreateFunctionName(buttonItem[Globals.cnTitle].ToString())) + @""" 
+		                    Command=""" + buttonItem[positionField].ToString() + "." + System.Security.SecurityElement.Escape(Globals.CreateFunctionName(buttonItem[Globals.cnTitle].ToString())) + @".Click"" 
+                            Image16by16=""" + ((buttonItem[Globals.cnImage16x16] != null) ? System.Security.SecurityElement.Escape(buttonItem[Globals.cnImage16x16].ToString()) : @"/_layouts/15/images/Ribbonisor/ribbonisor_16.png") + @"""
+                            Image32by32=""" + ((buttonItem[Globals.cnImage32x32] != null) ? System.Security.SecurityElement.Escape(buttonItem[Globals.cnImage32x32].ToString()) : @"/_layouts/15/images/Ribbonisor/ribbonisor_32.png") + @"""
+					        Sequence=""" + ((buttonItem[sequenceField] != null) ? buttonItem[sequenceField].ToString() : "10") + @"""
+					        LabelText=""" + System.Security.SecurityElement.Escape(buttonItem[Globals.cnTitle].ToString()) + @""" 
+                            Description=""" + ((buttonItem[Globals.cnDescription] != null) ? System.Security.SecurityElement.Escape(buttonItem[Globals.cnDescription].ToString()) : "Beschreibung") + @"""
 					        TemplateAlias=""o1"" />";
 
             return command;
@@ -248,7 +248,7 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
                                 <Groups Id=""Ribbon.RSTab{0}.Groups"">
                                     {{1}}
                                 </Groups>
-                                </Tab>", Globals.CreateFunctionName(tabName), tabName);
+                                </Tab>", Globals.CreateFunctionName(tabName), System.Security.SecurityElement.Escape(tabName));
 
             string xmlGroups = "";
             string xmlMaxSize = "";
@@ -272,7 +272,7 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
                                         <Controls Id=""Ribbon.RSTab{0}.RSGrp{1}.Controls"">
                                         {{0}}
                                         </Controls>
-                                    </Group>", Globals.CreateFunctionName(tabName), Globals.CreateFunctionName(groupName), groupName);
+                                    </Group>", Globals.CreateFunctionName(tabName), Globals.CreateFunctionName(groupName), System.Security.SecurityElement.Escape(groupName));
 
                 string controlBlock = "";
                 int i = 0;
