@@ -336,9 +336,11 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
             foreach (SPListItem b in configurationItems)
             {
                 string buttonCommandID = "";
+                // Items without a position get no button in ClassifyButtons, so they get no command.
+                if (b[buttonPositionField] == null) { continue; }
                 if (b[buttonPositionField].ToString() == Globals.choiceIndividuell)
                 {
-                    buttonCommandID = "Ribbon.RSTab" + Globals.CreateFunctionName(b[buttonTabField].ToString()) + ".RSGrp" + Globals.CreateFunctionName(b[buttonGroupField].ToString()) + ".RSButton." + Globals.CreateFunctionName(b[Globals.cnTitle].ToString()) + ".Click";
+                    buttonCommandID = "Ribbon.RSTab" + Globals.CreateFunctionName(Convert.ToString(b[buttonTabField])) + ".RSGrp" + Globals.CreateFunctionName(Convert.ToString(b[buttonGroupField])) + ".RSButton." + Globals.CreateFunctionName(b[Globals.cnTitle].ToString()) + ".Click";
                 }
                 else
                 {
@@ -417,15 +419,17 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
             foreach (SPListItem b in configurationItems)
             {
                 string buttonCommandID = "";
+                // Items without a position get no button in ClassifyButtons, so they get no command.
+                if (b[buttonPositionField] == null) { continue; }
                 if (b[buttonPositionField].ToString() == Globals.choiceIndividuell)
                 {
-                    buttonCommandID = "Ribbon.RSTab" + Globals.CreateFunctionName(b[buttonTabField].ToString()) + ".RSGrp" + Globals.CreateFunctionName(b[buttonGroupField].ToString()) + ".RSButton."+Globals.CreateFunctionName(b[Globals.cnTitle].ToString())+".Click";
+                    buttonCommandID = "Ribbon.RSTab" + Globals.CreateFunctionName(Convert.ToString(b[buttonTabField])) + ".RSGrp" + Globals.CreateFunctionName(Convert.ToString(b[buttonGroupField])) + ".RSButton."+Globals.CreateFunctionName(b[Globals.cnTitle].ToString())+".Click";
                 }
                 else
                 {
                     buttonCommandID = b[buttonPositionField].ToString() + "." + Globals.CreateFunctionName(b[Globals.cnTitle].ToString()) + ".Click";
                 }
-                clickCommands.Add(new SPRibbonCommand(buttonCommandID, b[Globals.cnClickFunktion].ToString(), "true"));
+                clickCommands.Add(new SPRibbonCommand(buttonCommandID, Convert.ToString(b[Globals.cnClickFunktion]), "true"));
             }
 
             // Load JS Files
