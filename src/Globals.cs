@@ -95,7 +95,7 @@ namespace Ribbonisor
         /// <summary>
         /// Turns a title into an id fragment: "Größe &amp; Preis" becomes "Groesse_AND_Preis". Only
         /// the listed characters are replaced, so other special characters pass through unchanged.
-        /// Both umlaut pairs map to lower case, so two titles that differ only in that case give
+        /// Each umlaut pair maps to lower case, so two titles that differ only in that case give
         /// the same id.
         /// </summary>
         public static string CreateFunctionName(string objectTitle)
@@ -104,7 +104,7 @@ namespace Ribbonisor
                               .Replace("ä", "ae")
                               .Replace("Ä", "ae")
                               .Replace("ö", "oe")
-                              .Replace("ö", "oe")
+                              .Replace("Ö", "oe")
                               .Replace("Ü", "ue")
                               .Replace("ü", "ue")
                               .Replace("ß", "ss")
