@@ -44,8 +44,9 @@ namespace Ribbonisor.Tests
             Assert.Contains("<script src=\"/_layouts/15/Ribbonisor/PageComponent.js\"", html);
             Assert.Contains("Ribbonisor.PageComponent.initialize();", html);
 
-            // Titles, descriptions and tab names with markup characters are kept as text.
-            string marked = UniqueName() + " & Co";
+            // Titles, descriptions and tab names with markup characters are kept as text, and a
+            // hyphen in a title leaves the enabled function a valid name.
+            string marked = UniqueName() + "-Mail & Co";
             SettingsFormsTests.CreateDefinition(site, marked, new Dictionary<string, string> { { "ddlList", "Aufgaben" }, { "cbShowInList", "on" }, { "ddlListPosition", "Ribbon.ListItem.Manage" }, { "tbSequenceList", "30" }, { "tbDescription", "Menge < 10 & \"Preis\"" } });
             SettingsFormsTests.CreateDefinition(site, marked + " 2", new Dictionary<string, string> { { "ddlList", "Aufgaben" }, { "cbShowInList", "on" }, { "ddlListPosition", "Individuell" }, { "tbTabList", "Export & Druck" }, { "tbGroupList", "Preis & Menge" }, { "tbSequenceList", "40" }, { "tbDescription", "Menge < 10 & \"Preis\"" } });
 
@@ -54,6 +55,7 @@ namespace Ribbonisor.Tests
             Assert.Contains("title=\"Menge &lt; 10 &amp; &quot;Preis&quot;\" onclick=\"SP.Ribbon.PageManager.get_instance().executeRootCommand(&#39;Ribbon.ListItem.Manage." + Globals.CreateFunctionName(marked) + ".Click&#39;); return false;\">" + HttpUtility.HtmlEncode(marked) + "</button>", html);
             Assert.Contains("id=\"Ribbon.RSTabExport_AND_Druck.RSGrpPreis_AND_Menge.RSButton." + Globals.CreateFunctionName(marked + " 2") + "\" title=\"Menge &lt; 10 &amp; &quot;Preis&quot;\"", html);
             Assert.Contains(">" + HttpUtility.HtmlEncode(marked + " 2") + "</button>", html);
+            Assert.Contains("function RibbonListItemManage" + Globals.CreateFunctionName(marked).Replace("-", "") + "ClickEnalbed() {return true;}", html);
         }
 
         [Fact]

@@ -350,9 +350,11 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
 
                 // Enable Button ************************
                 string eF = (b[Globals.cnEnableFunktion] != null && !string.IsNullOrWhiteSpace(b[Globals.cnEnableFunktion].ToString())) ? b[Globals.cnEnableFunktion].ToString() : "return true;";
-                string renderRibbonisorEnabledFun = @" function " + buttonCommandID.Replace(".","") + @"Enalbed() {" + eF + @"} ";
+                // The function is named after the command id less the characters that a script
+                // name cannot hold, such as dots and hyphens.
+                string renderRibbonisorEnabledFun = @" function " + System.Text.RegularExpressions.Regex.Replace(buttonCommandID, @"\W", "") + @"Enalbed() {" + eF + @"} ";
                 renderRibbonisorEnableCommands += renderRibbonisorEnabledFun;
-                renderRibbonisorCommands += @" if(commandId === '" + buttonCommandID + @"') { return " + buttonCommandID.Replace(".","") + @"Enalbed(); } ";
+                renderRibbonisorCommands += @" if(commandId === '" + buttonCommandID + @"') { return " + System.Text.RegularExpressions.Regex.Replace(buttonCommandID, @"\W", "") + @"Enalbed(); } ";
             }
 
             // Call Button ***************************
