@@ -38,8 +38,8 @@ namespace Ribbonisor.Tests
             Assert.DoesNotContain(other, html);
 
             Assert.Matches("function getRibbonisorCommands\\(\\) \\{ return \\[.*'" + individualCommand + "'", html);
-            Assert.Contains("function RibbonRSTabMein_TabRSGrpMeine_GruppeRSButton" + individual + "ClickEnalbed() {return false;}", html);
-            Assert.Contains("if(commandId === '" + standardCommand + "') { return RibbonListItemManage" + standard + "ClickEnalbed(); }", html);
+            Assert.Contains("function RibbonRSTabMein_TabRSGrpMeine_GruppeRSButton" + individual + "ClickEnabled() {return false;}", html);
+            Assert.Contains("if(commandId === '" + standardCommand + "') { return RibbonListItemManage" + standard + "ClickEnabled(); }", html);
             Assert.Contains("if (commandId === '" + individualCommand + "') { alert('" + individual + "'); return true; }", html);
             Assert.Contains("<script src=\"/_layouts/15/Ribbonisor/PageComponent.js\"", html);
             Assert.Contains("Ribbonisor.PageComponent.initialize();", html);
@@ -55,7 +55,7 @@ namespace Ribbonisor.Tests
             Assert.Contains("title=\"Menge &lt; 10 &amp; &quot;Preis&quot;\" onclick=\"SP.Ribbon.PageManager.get_instance().executeRootCommand(&#39;Ribbon.ListItem.Manage." + Globals.CreateFunctionName(marked) + ".Click&#39;); return false;\">" + HttpUtility.HtmlEncode(marked) + "</button>", html);
             Assert.Contains("id=\"Ribbon.RSTabExport_AND_Druck.RSGrpPreis_AND_Menge.RSButton." + Globals.CreateFunctionName(marked + " 2") + "\" title=\"Menge &lt; 10 &amp; &quot;Preis&quot;\"", html);
             Assert.Contains(">" + HttpUtility.HtmlEncode(marked + " 2") + "</button>", html);
-            Assert.Contains("function RibbonListItemManage" + Globals.CreateFunctionName(marked).Replace("-", "") + "ClickEnalbed() {return true;}", html);
+            Assert.Contains("function RibbonListItemManage" + Globals.CreateFunctionName(marked).Replace("-", "") + "ClickEnabled() {return true;}", html);
         }
 
         [Fact]

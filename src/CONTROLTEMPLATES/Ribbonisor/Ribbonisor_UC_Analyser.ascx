@@ -1,3 +1,3 @@
 <%@ Control Language="C#" Inherits="Ribbonisor.CONTROLTEMPLATES.Ribbonisor.PageAnalyser, Ribbonisor" %>
 <asp:Literal ID="litRibbonCommands" runat="server" />
-<asp:Literal ID="litEnalbeCommands" runat="server" />
+<asp:Literal ID="litEnableCommands" runat="server" />

@@ -16,7 +16,7 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
     public class PageAnalyser : UserControl
     {
         protected Literal litRibbonCommands;
-        protected Literal litEnalbeCommands;
+        protected Literal litEnableCommands;
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -150,16 +150,16 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
             #endregion
 
             #region Individuell Positons
-            var individuelButtons = from i in items.Cast<SPListItem>().ToList()
+            var individualButtons = from i in items.Cast<SPListItem>().ToList()
                                         where i[positionField] != null && i[positionField].ToString() == Globals.choiceIndividuell
                                         select i;
 
-            if (individuelButtons != null && individuelButtons.Count() > 0)
+            if (individualButtons != null && individualButtons.Count() > 0)
             {
                 individualPositions = new Dictionary<string, Dictionary<string, List<SPListItem>>>();
 
                 // Gruppieren nach Position
-                foreach (SPListItem i in individuelButtons)
+                foreach (SPListItem i in individualButtons)
                 {
                     try
                     {
@@ -232,11 +232,11 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
                 
         private string CreateMainTab(Enumerations.DisplayTypes dispType, string tabName, Dictionary<string, List<SPListItem>> groups)
         {
-            string ButtonPositionField = "";
-            string ButtonTabField = "";
-            string ButtonGroupField = "";
-            string ButtonsequenceField = "";
-            Globals.GetPositionFields(dispType, out ButtonPositionField, out ButtonTabField, out ButtonGroupField, out ButtonsequenceField);
+            string buttonPositionField = "";
+            string buttonTabField = "";
+            string buttonGroupField = "";
+            string buttonSequenceField = "";
+            Globals.GetPositionFields(dispType, out buttonPositionField, out buttonTabField, out buttonGroupField, out buttonSequenceField);
 
             string xmlMainTabGroupTemplate = string.Format(@"<Tab Id=""Ribbon.RSTab{0}""
                                     Title=""{1}""
@@ -280,7 +280,7 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
                 {
                     // Control template name in tab group template
                     string controlName = "RSTab" + Globals.CreateFunctionName(tabName) + @"RSGrp" + Globals.CreateFunctionName(groupName) + @"RSButton" + i.ToString();
-                    controlBlock += Globals.GetButtonString(item, @"RSTab" + Globals.CreateFunctionName(tabName), "RSGrp" + Globals.CreateFunctionName(groupName), false, controlName, (item[ButtonsequenceField] != null) ? item[ButtonsequenceField].ToString() : "10");
+                    controlBlock += Globals.GetButtonString(item, @"RSTab" + Globals.CreateFunctionName(tabName), "RSGrp" + Globals.CreateFunctionName(groupName), false, controlName, (item[buttonSequenceField] != null) ? item[buttonSequenceField].ToString() : "10");
                     i++;
                 }
 
@@ -323,8 +323,8 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
             string buttonPositionField = "";
             string buttonTabField = "";
             string buttonGroupField = "";
-            string clickFieldField = "";
-            Globals.GetPositionFields(dispType, out buttonPositionField, out buttonTabField, out buttonGroupField, out clickFieldField);
+            string buttonSequenceField = "";
+            Globals.GetPositionFields(dispType, out buttonPositionField, out buttonTabField, out buttonGroupField, out buttonSequenceField);
 
             // render command id list
             string commandIdsList="";
@@ -349,12 +349,11 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
                 commandIdsList += (string.IsNullOrWhiteSpace(commandIdsList) ? "'" + buttonCommandID + "'" : ",'" + buttonCommandID + "'");
 
                 // Enable Button ************************
-                string eF = (b[Globals.cnEnableFunktion] != null && !string.IsNullOrWhiteSpace(b[Globals.cnEnableFunktion].ToString())) ? b[Globals.cnEnableFunktion].ToString() : "return true;";
+                string enableFunction = (b[Globals.cnEnableFunktion] != null && !string.IsNullOrWhiteSpace(b[Globals.cnEnableFunktion].ToString())) ? b[Globals.cnEnableFunktion].ToString() : "return true;";
                 // The function is named after the command id less the characters that a script
                 // name cannot hold, such as dots and hyphens.
-                string renderRibbonisorEnabledFun = @" function " + System.Text.RegularExpressions.Regex.Replace(buttonCommandID, @"\W", "") + @"Enalbed() {" + eF + @"} ";
-                renderRibbonisorEnableCommands += renderRibbonisorEnabledFun;
-                renderRibbonisorCommands += @" if(commandId === '" + buttonCommandID + @"') { return " + System.Text.RegularExpressions.Regex.Replace(buttonCommandID, @"\W", "") + @"Enalbed(); } ";
+                renderRibbonisorEnableCommands += @" function " + System.Text.RegularExpressions.Regex.Replace(buttonCommandID, @"\W", "") + @"Enabled() {" + enableFunction + @"} ";
+                renderRibbonisorCommands += @" if(commandId === '" + buttonCommandID + @"') { return " + System.Text.RegularExpressions.Regex.Replace(buttonCommandID, @"\W", "") + @"Enabled(); } ";
             }
 
             // Call Button ***************************
@@ -362,7 +361,7 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
             this.litRibbonCommands.Text = @"<script language=""javascript"">" + javaScriptGetCommands + @"</script>";
 
             renderRibbonisorEnableCommands = renderRibbonisorEnableCommands + @" function commandEnabledRibbonisor(commandId) { " + renderRibbonisorCommands + @"  return true; }";
-            this.litEnalbeCommands.Text= @"<script language=""javascript"">" + renderRibbonisorEnableCommands + @"</script>";
+            this.litEnableCommands.Text= @"<script language=""javascript"">" + renderRibbonisorEnableCommands + @"</script>";
 
         }
 
@@ -408,8 +407,8 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
             string buttonPositionField = "";
             string buttonTabField = "";
             string buttonGroupField = "";
-            string clickFieldField = "";
-            Globals.GetPositionFields(dispType, out buttonPositionField, out buttonTabField, out buttonGroupField, out clickFieldField);
+            string buttonSequenceField = "";
+            Globals.GetPositionFields(dispType, out buttonPositionField, out buttonTabField, out buttonGroupField, out buttonSequenceField);
 
             // Init JS
             ScriptLink.RegisterScriptAfterUI(page, "CUI.js", false, true);
