@@ -79,7 +79,7 @@ namespace Ribbonisor
 
             // A default button carries no TemplateAlias attribute, so its group's own template
             // places it; otherwise the given alias picks the group template slot.
-            if (isDefault == true)
+            if (isDefault)
             {
                 buttonString += " />";
             }
@@ -170,9 +170,7 @@ namespace Ribbonisor
         /// </summary>
         public static string GetStandardPattern(string positionName)
         {
-            string text = "";
-
-            return text;
+            return "";
         }
 
         /// <summary>

@@ -218,7 +218,7 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
 
         private string CreateStandardButton(string positionField, string sequenceField, SPListItem buttonItem)
         {
-            string command = @"<Button Id=""" + buttonItem[positionField].ToString() + @"." + System.Security.SecurityElement.Escape(Globals.CreateFunctionName(buttonItem[Globals.cnTitle].ToString())) + @""" 
+            return @"<Button Id=""" + buttonItem[positionField].ToString() + @"." + System.Security.SecurityElement.Escape(Globals.CreateFunctionName(buttonItem[Globals.cnTitle].ToString())) + @""" 
 		                    Command=""" + buttonItem[positionField].ToString() + "." + System.Security.SecurityElement.Escape(Globals.CreateFunctionName(buttonItem[Globals.cnTitle].ToString())) + @".Click"" 
                             Image16by16=""" + ((buttonItem[Globals.cnImage16x16] != null) ? System.Security.SecurityElement.Escape(buttonItem[Globals.cnImage16x16].ToString()) : @"/_layouts/15/images/Ribbonisor/ribbonisor_16.png") + @"""
                             Image32by32=""" + ((buttonItem[Globals.cnImage32x32] != null) ? System.Security.SecurityElement.Escape(buttonItem[Globals.cnImage32x32].ToString()) : @"/_layouts/15/images/Ribbonisor/ribbonisor_32.png") + @"""
@@ -226,8 +226,6 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
 					        LabelText=""" + System.Security.SecurityElement.Escape(buttonItem[Globals.cnTitle].ToString()) + @""" 
                             Description=""" + ((buttonItem[Globals.cnDescription] != null) ? System.Security.SecurityElement.Escape(buttonItem[Globals.cnDescription].ToString()) : "Beschreibung") + @"""
 					        TemplateAlias=""o1"" />";
-
-            return command;
         }
                 
         private string CreateMainTab(Enumerations.DisplayTypes dispType, string tabName, Dictionary<string, List<SPListItem>> groups)
@@ -293,8 +291,6 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
 
         private string CreateContextualTabTemplate(string tabName, string groupName, List<SPListItem> buttonItems)
         {
-            string commandUIDefinition = "";
-
             string xmlTabGroupTemplate = @"<GroupTemplate Id=""Ribbon.Templates.RSTab" + Globals.CreateFunctionName(tabName) + @"RSGrp" + Globals.CreateFunctionName(groupName) + @""">
                                         <Layout Title=""RSTab" + Globals.CreateFunctionName(tabName) + @"RSGrp" + Globals.CreateFunctionName(groupName) + @""" LayoutTitle=""RSTab" + Globals.CreateFunctionName(tabName) + @"RSGrp" + Globals.CreateFunctionName(groupName) + @""">
                                             <Section Alignment=""Top"" Type=""OneRow"">
@@ -310,9 +306,7 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
                 controlBlock += @"<ControlRef DisplayMode=""Large"" TemplateAlias=""RSTab" + Globals.CreateFunctionName(tabName) + @"RSGrp" + Globals.CreateFunctionName(groupName) + @"RSButton" + i.ToString() + @""" />";
             }
 
-            commandUIDefinition += string.Format(xmlTabGroupTemplate, controlBlock);
-
-            return commandUIDefinition;
+            return string.Format(xmlTabGroupTemplate, controlBlock);
         }
 
         /// <summary>
@@ -373,9 +367,8 @@ namespace Ribbonisor.CONTROLTEMPLATES.Ribbonisor
             {
                 XmlDocument xmlConfig = new XmlDocument();
 
-                // 1. Create Main Tab
-                string tab = CreateMainTab(dispType, tabName, groups);
-                xmlConfig.LoadXml(tab);
+                // Create Main Tab
+                xmlConfig.LoadXml(CreateMainTab(dispType, tabName, groups));
                 ribbon.RegisterDataExtension(xmlConfig.FirstChild, "Ribbon.Tabs._children");
 
                 foreach (KeyValuePair<string, List<SPListItem>> g in groups)

@@ -8,7 +8,6 @@ using System.Web;
 using System.Web.UI;
 using System.Xml.Serialization;
 using System.Xml.XPath;
-using Ribbonisor.Features.Ribbonisor;
 
 namespace Ribbonisor.Features.Ribbonisor
 {

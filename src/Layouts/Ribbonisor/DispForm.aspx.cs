@@ -141,7 +141,7 @@ namespace Ribbonisor.Layouts.Ribbonisor
         /// </summary>
         private string CreateMainTab()
         {
-            string xml = @"
+            return @"
                 <Tab
                     Id=""Ribbon.RSTabAnzeigen""
                     Title=""Anzeigen""
@@ -194,13 +194,11 @@ namespace Ribbonisor.Layouts.Ribbonisor
                         </Group>
                     </Groups>
                     </Tab>";
-
-            return xml;
         }
 
         private string CreateContextualTabTemplate()
         {
-            string xml = @"
+            return @"
                 <GroupTemplate Id=""Ribbon.Templates.ActionGrp"">
                     <Layout Title=""OneLargeTwoMedium"" LayoutTitle=""OneLargeTwoMedium"">
                         <Section Alignment=""Top"" Type=""OneRow"">
@@ -212,7 +210,6 @@ namespace Ribbonisor.Layouts.Ribbonisor
                         </Section>
                     </Layout>
                 </GroupTemplate>";
-            return xml;
         }
 
 
@@ -293,11 +290,11 @@ namespace Ribbonisor.Layouts.Ribbonisor
 
             // The same command list feeds the lookup, enabled and handler functions, so every
             // command is always enabled and always handled by its script.
-            manager.RegisterGetCommandsFunction((Control)page, "getGlobalCommands", commands);
+            manager.RegisterGetCommandsFunction(page, "getGlobalCommands", commands);
 
-            manager.RegisterCommandEnabledFunction((Control)page, "commandEnabled", commands);
+            manager.RegisterCommandEnabledFunction(page, "commandEnabled", commands);
 
-            manager.RegisterHandleCommandFunction((Control)page, "handleCommand", commands);
+            manager.RegisterHandleCommandFunction(page, "handleCommand", commands);
 
         }
 
@@ -321,9 +318,9 @@ namespace Ribbonisor.Layouts.Ribbonisor
             string url = "";
             foreach (string p in parameter)
             {
-                if (Request.QueryString[p] != null && !String.IsNullOrWhiteSpace(Request.QueryString[p].ToString()))
+                if (Request.QueryString[p] != null && !String.IsNullOrWhiteSpace(Request.QueryString[p]))
                 {
-                    string value = HttpUtility.UrlEncode(Request.QueryString[p].ToString());
+                    string value = HttpUtility.UrlEncode(Request.QueryString[p]);
                     // The first kept parameter starts the query with "?", later ones with "&"; for
                     // ID=5 and IsDlg=1 this gives "?ID=5&IsDlg=1".
                     url += !String.IsNullOrWhiteSpace(url) ? "&" + p + "=" + value : "?" + p + "=" + value;

@@ -350,7 +350,7 @@ namespace Ribbonisor.Layouts.Ribbonisor
             // The tab's Id is used again in AddRibbon, and the TemplateAlias values cust1 and
             // cust2 must match the ControlRefs in CreateContextualTabTemplate; the group Template
             // attribute must match the GroupTemplate Id there.
-            string tabDefinition = @"
+            return @"
                 <Tab
                     Id=""Ribbon.CALVOMEX""
                     Title=""Anzeigen""
@@ -395,8 +395,6 @@ namespace Ribbonisor.Layouts.Ribbonisor
                         </Group>
                     </Groups>
                     </Tab>";
-
-            return tabDefinition;
         }
 
         /// <summary>
@@ -407,7 +405,7 @@ namespace Ribbonisor.Layouts.Ribbonisor
         {
             // Defines aliases cust1 to cust11 in one large row and two three-row sections; aliases
             // with no matching control stay empty. Only cust1 and cust2 are used by the main tab.
-            string template = @"
+            return @"
                 <GroupTemplate Id=""Ribbon.Templates.ActionGrp"">
                     <Layout Title=""OneLargeTwoMedium"" LayoutTitle=""OneLargeTwoMedium"">
                         <Section Alignment=""Top"" Type=""OneRow"">
@@ -443,8 +441,6 @@ namespace Ribbonisor.Layouts.Ribbonisor
                         </Section>
                     </Layout>
                 </GroupTemplate>";
-
-            return template;
         }
 
 

@@ -7,7 +7,6 @@ using System.Xml;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
-using HtmlTextWriter = System.Web.UI.HtmlTextWriter;
 
 namespace Ribbonisor.Layouts.Ribbonisor
 {
@@ -161,11 +160,11 @@ namespace Ribbonisor.Layouts.Ribbonisor
                     ClientScript.RegisterStartupScript(Page.GetType(), "FinishSave", "$(document).ready(function(){" + GetCancelMethod() + "});", true);
                 }
                 else
-                    Globals.AddStatusmessageToPage(Page, "Hinweis", "Bitte füllen Sie die Pflichtfelder aus.<br />" + errorMsg, 2);
+                    Globals.AddStatusmessageToPage(Page, "Hinweis", "Bitte füllen Sie die Pflichtfelder aus.<br />" + errorMsg, StatusTone.Warning);
             }
             catch (Exception ex)
             {
-                Globals.AddStatusmessageToPage(Page, "Fehler", ex.Message, 0);
+                Globals.AddStatusmessageToPage(Page, "Fehler", ex.Message, StatusTone.Error);
             }
 
         }
@@ -303,7 +302,7 @@ namespace Ribbonisor.Layouts.Ribbonisor
         /// </summary>
         private string CreateMainTab()
         {
-            string tabXml = @"
+            return @"
                 <Tab
                     Id=""Ribbon.CALVOMEX""
                     Title=""Anzeigen""
@@ -348,7 +347,6 @@ namespace Ribbonisor.Layouts.Ribbonisor
                         </Group>
                     </Groups>
                     </Tab>";
-            return tabXml;
         }
 
         /// <summary>
@@ -357,7 +355,7 @@ namespace Ribbonisor.Layouts.Ribbonisor
         /// </summary>
         private string CreateContextualTabTemplate()
         {
-            string templateXml = @"
+            return @"
                 <GroupTemplate Id=""Ribbon.Templates.ActionGrp"">
                     <Layout Title=""OneLargeTwoMedium"" LayoutTitle=""OneLargeTwoMedium"">
                         <Section Alignment=""Top"" Type=""OneRow"">
@@ -393,8 +391,6 @@ namespace Ribbonisor.Layouts.Ribbonisor
                         </Section>
                     </Layout>
                 </GroupTemplate>";
-
-            return templateXml;
         }
 
         public void AddRibbon(System.Web.UI.Page page)
